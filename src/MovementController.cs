@@ -247,6 +247,8 @@ public class MovementController : MonoBehaviour, IMovementController
 			return;
 		
 		UnitController otherUnitController = other.gameObject.GetComponent <UnitController>();
+		if (shouldBeStoppedBy(otherUnitController) && !stoppedByList.Contains(otherUnitController))
+			stoppedByList.Add(otherUnitController);
 	}
 
 	void OnTriggerExit2D(Collider2D other) {

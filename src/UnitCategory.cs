@@ -1,0 +1,5 @@
+public enum UnitCategory
+{
+	Guard,
+	Underground
+}

@@ -1,0 +1,8 @@
+public enum UnitStatus
+{
+	Attacking,
+	Backstabbing,
+	Hiding,
+	Moving,
+	Killed
+}

@@ -1,0 +1,6 @@
+/*
+ * The kind of unit a card deploys.
+ */
+public enum UnitType
+{
+}
