@@ -235,9 +235,9 @@ public class PlayFabClientManager : MonoBehaviour
 
 		PlayFabClientAPI.Matchmake(mmr,
 			(MatchmakeResult resp) => {
-				// GameNotFound is the only status treated as failure; every other status records
-				// the server details.
-				if (resp.Status == MatchmakeStatus.GameNotFound)
+				// Only a Complete status carries the server details; every other status is treated
+				// as failure.
+				if (resp.Status != MatchmakeStatus.Complete)
 				{
 					if (OnFailedToFindMatch != null)
 						OnFailedToFindMatch("Failed to find a match");
@@ -246,7 +246,7 @@ public class PlayFabClientManager : MonoBehaviour
 					isPlayFabMatch = true;
 					matchMakingTicket = resp.Ticket;
 					matchMakingHost = resp.ServerHostname;
-					// ServerPort is nullable, and .Value throws if the result carries no port.
+					// ServerPort is nullable, but a Complete result always carries the port.
 					matchMakingPort = resp.ServerPort.Value;
 					matchID = resp.LobbyID;
 					if (OnMatchFound != null)

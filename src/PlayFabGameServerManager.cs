@@ -166,8 +166,9 @@ public class PlayFabGameServerManager : MonoBehaviour
                 }
                 else
                 {
-                    // On a retry, these flags stay unset here, and completion is left to the new
-                    // attempt that shares the same result.
+                    // On a retry, this coroutine ends without completing the result, which is left
+                    // to the new attempt that shares it.
+                    finishedExecution = true;
                     tryCount++;
                     RemovePlayer(playfabId, tryCount , result);
                 }
@@ -179,7 +180,8 @@ public class PlayFabGameServerManager : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
 
-        // isComplete and hasError are never both set, so only one of Succeed or Fail runs.
+        // isComplete and hasError are never both set, so at most one of Succeed or Fail runs, and
+        // neither after a retry.
         if (isComplete)
         {
             result.Succeed();
@@ -224,6 +226,7 @@ public class PlayFabGameServerManager : MonoBehaviour
             }
             else
             {
+                finishedExecution = true;
                 tryCount++;
                 AddPlayer(ticket , tryCount, result);
             }

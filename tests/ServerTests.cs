@@ -89,6 +89,7 @@ public class ServerTests
 		UnityHost.StepUntil(removed.Wait());
 		Assert.Equal("Could not reach playfab servers", removed.errorMessage);
 		Assert.Equal(6, Failures("Remove player failure"));
+		Assert.Equal(0, UnityHost.RunningCoroutines);
 	}
 
 	[Fact]

@@ -47,7 +47,8 @@ namespace PlayFab
             }, resultCallback, errorCallback);
         }
 
-        // Places the player into the first registered lobby with room, with a new ticket for it.
+        // Places the player into the first registered lobby with room, with a new ticket for it. With
+        // none, a request to start a new game finds no free server for it.
         public static void Matchmake(MatchmakeRequest request, Action<MatchmakeResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
             Answer(() =>
@@ -55,7 +56,7 @@ namespace PlayFab
                 string playFabId = LoggedIn();
                 KeyValuePair<string, Lobby> lobby = lobbies.FirstOrDefault(l => l.Value.players.Count < LobbySize);
                 if (lobby.Value == null)
-                    return new MatchmakeResult { Status = MatchmakeStatus.GameNotFound };
+                    return new MatchmakeResult { Status = request.StartNewIfNoneFound == true ? MatchmakeStatus.NoAvailableSlots : MatchmakeStatus.GameNotFound };
 
                 lobby.Value.players.Add(playFabId);
                 string ticket = NewId() + NewId();
@@ -77,7 +78,7 @@ namespace PlayFab.ClientModels
 {
     public enum Region { Japan }
 
-    public enum MatchmakeStatus { Complete, GameNotFound }
+    public enum MatchmakeStatus { Complete, GameNotFound, NoAvailableSlots }
 
     public class LoginWithCustomIDRequest
     {

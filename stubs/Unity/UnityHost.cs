@@ -69,6 +69,7 @@ namespace UnityEngine
         public static void Type(string text) => GUILayout.typed = text;
         public static void Click(string label) => GUILayout.clicked = label;
         public static IReadOnlyList<string> Labels => GUILayout.lastPass;
+        public static int RunningCoroutines => coroutines.Count;
         public static void HoldKeys(params KeyCode[] keys) => Input.held.UnionWith(keys);
 
         static MonoBehaviour[] Behaviours(IEnumerable<GameObject> gameObjects)
