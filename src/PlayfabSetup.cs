@@ -60,8 +60,6 @@ public class PlayfabServerSettings
     // Process commandline arguments passed to exe by PlayFab Match Making
     void ProcesscommandlineArgs()
     {
-        PlayfabServerSettings config = this;
-
         string[] args = Environment.GetCommandLineArgs();
         foreach (string arg in args)
         {
@@ -87,19 +85,19 @@ public class PlayfabServerSettings
 				// Any game_id argument marks a PlayFab run, even when the number fails to parse
 				// and GameId becomes 0.
 				isPlayFabRun = true;
-                    config.GameId = gameId;
+                    GameId = gameId;
                     break;
 
                 case "game_build_version":
-                    config.GameBuildVersion = v;
+                    GameBuildVersion = v;
                     break;
 
                 case "game_mode":
-                    config.GameMode = v;
+                    GameMode = v;
                     break;
 
                 case "server_host_domain":
-                    config.ServerHostDomain = v;
+                    ServerHostDomain = v;
                     break;
 
                 case "server_host_port":
@@ -108,35 +106,35 @@ public class PlayfabServerSettings
                     // Zero, negative or unparseable ports fall back to 7777, as with
                     // "server_host_port=abc".
                     serverPort = serverPort > 0 ? serverPort : 7777;
-                    config.ServerHostPort = serverPort;
+                    ServerHostPort = serverPort;
                     break;
 
                 case "server_host_region":
-                    config.ServerHostRegion = v;
+                    ServerHostRegion = v;
                     break;
 
                 case "playfab_api_endpoint":
-                    config.PlayFabApiEndpoint = v;
+                    PlayFabApiEndpoint = v;
                     break;
 
                 case "title_secret_key":
-                    config.TitleSecretKey = v;
+                    TitleSecretKey = v;
                     break;
 
                 case "custom_data":
-                    config.CustomData = v;
+                    CustomData = v;
                     break;
 
                 case "log_file_path":
-                    config.LogFilePath = v;
+                    LogFilePath = v;
                     break;
 
                 case "output_files_directory_path":
-                    config.OutputFilesDirectory = v;
+                    OutputFilesDirectory = v;
                     break;
 
                 case "title_id":
-                    config.TitleId = v;
+                    TitleId = v;
                     break;
 		
             }
@@ -144,14 +142,14 @@ public class PlayfabServerSettings
 
         // Only non-empty values overwrite PlayFabSettings. If Instance is first read after
         // PlayFabGameServerManager.Awake, this title id replaces the one set there.
-        if (!String.IsNullOrEmpty(config.TitleSecretKey))
+        if (!String.IsNullOrEmpty(TitleSecretKey))
         {
-            PlayFabSettings.DeveloperSecretKey = config.TitleSecretKey;
+            PlayFabSettings.DeveloperSecretKey = TitleSecretKey;
         }
 
-        if (!String.IsNullOrEmpty(config.TitleId))
+        if (!String.IsNullOrEmpty(TitleId))
         {
-            PlayFabSettings.TitleId = config.TitleId;
+            PlayFabSettings.TitleId = TitleId;
         }
     }
 }
