@@ -324,15 +324,15 @@ public class PlayFabClientManager : MonoBehaviour
 
 	public void SendMatchMakingTicketToServer()
     {
-        AssertCorrectclientCount();
+        AssertCorrectClientCount();
 
-        // Index 0 is the only client, as AssertCorrectclientCount has just verified.
+        // Index 0 is the only client, as AssertCorrectClientCount has just verified.
         NetworkClient client = NetworkClient.allClients[0];
         PlayFabTicketRequest request = new PlayFabTicketRequest { playFabId = playFabId, ticket = this.matchMakingTicket };
         client.Send(NetworkMessages.PlayFabTicketRequest, request);
     }
 
-    private static void AssertCorrectclientCount()
+    private static void AssertCorrectClientCount()
     {
         // Zero clients or several clients both throw, for example when sending before connecting.
         if (NetworkClient.allClients.Count != 1)
@@ -343,7 +343,7 @@ public class PlayFabClientManager : MonoBehaviour
 
 	public void SendQuitRequestToServer()
 	{
-		AssertCorrectclientCount();
+		AssertCorrectClientCount();
 		
 		NetworkClient client = NetworkClient.allClients[0];
 		

@@ -41,7 +41,7 @@ public class PlayfabServerSettings
     /// </summary>
     public PlayfabServerSettings()
     {
-        ProcesscommandlineArgs();
+        ProcessCommandLineArgs();
     }
 
     public static PlayfabServerSettings Instance
@@ -58,7 +58,7 @@ public class PlayfabServerSettings
     }
 
     // Process commandline arguments passed to exe by PlayFab Match Making
-    void ProcesscommandlineArgs()
+    void ProcessCommandLineArgs()
     {
         string[] args = Environment.GetCommandLineArgs();
         foreach (string arg in args)
